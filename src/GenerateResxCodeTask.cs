@@ -87,7 +87,7 @@ namespace Galmeria.Common.ResxCodeGenerator {
             var baseCode = $@"namespace {resourceNamespace} {{
     using System;
     using System.Collections.Generic;
-    using Guard;
+    using Galmeria.Common.Guard;
     using JetBrains.Annotations;
     using Galmeria.Common.StringFormatUtils;
 
