@@ -54,7 +54,7 @@ namespace Galmeria.Common.ResxCodeGenerator {
         }
 
         private string GetResourceNamespace() {
-            var rootNamepace = RootNamespace.ItemSpec ?? string.Empty;
+            var rootNamespace = RootNamespace.ItemSpec ?? string.Empty;
             // The folder path relative to the project becomes part of the namespace. For example,
             // root "App" and "Res/Text/Strings.resx" give "App.Res.Text". The ResourceManager base
             // name then becomes "App.Res.Text.Strings", and it has to match the name of the
@@ -66,7 +66,7 @@ namespace Galmeria.Common.ResxCodeGenerator {
                 ;
             // A resource file in the project root has no directory part, so it uses the root
             // namespace alone.
-            return string.IsNullOrEmpty(path) ? rootNamepace : $"{rootNamepace}.{path}";
+            return string.IsNullOrEmpty(path) ? rootNamespace : $"{rootNamespace}.{path}";
         }
 
         private string GetResourceClass() {
