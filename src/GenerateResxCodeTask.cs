@@ -169,7 +169,7 @@ namespace Galmeria.Common.ResxCodeGenerator {
             // Named placeholders are turned into positional ones at run time. For arguments name
             // and count, the map is name→0 and count→1, so "Hi {name}, {count}" is formatted as
             // "Hi {0}, {1}".
-            string s1 = $@"            var format = ResourceManager.GetString(""{methodName}"", resourceCulture);
+            var code = $@"            var format = ResourceManager.GetString(""{methodName}"", resourceCulture);
             if (null == format)
             {{
                 throw new NullReferenceException($""Resource string {{nameof({methodName})}} is null"");
@@ -177,7 +177,7 @@ namespace Galmeria.Common.ResxCodeGenerator {
             var arguments = new {GenerateDictionaryArguments(arguments)}
             var processedFormat = StringFormatUtils.ReplaceNamedArgumentsByDigits(format, arguments);
             return string.Format(processedFormat";
-            streamWriter.Write(s1);
+            streamWriter.Write(code);
             // Each argument is passed to string.Format in the same order as the parameters and the
             // dictionary indices.
             foreach (var argument in arguments) {
