@@ -106,9 +106,7 @@ namespace Galmeria.Common.ResxCodeGenerator {
         public static global::System.Resources.ResourceManager ResourceManager {{
             get {{
                 if (object.ReferenceEquals(resourceMan, null)) {{
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager(""{
-                    resourceNamespace}.{resourceClass}"", typeof({
-                    resourceClass}).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager(""{resourceNamespace}.{resourceClass}"", typeof({resourceClass}).Assembly);
                     resourceMan = temp;
                 }}
                 return resourceMan;
