@@ -28,7 +28,7 @@ namespace Galmeria.Common.ResxCodeGenerator {
             // The output file sits beside the input, so "Strings.resx" produces
             // "Strings.Designer.cs". Any existing file with that name is overwritten.
             var generatedFile = Path.ChangeExtension(resourceFile, ".Designer.cs");
-            Guard.ThrowIf.Variable.IsNull(generatedFile, nameof(generatedFile));
+            ThrowIf.Variable.IsNull(generatedFile, nameof(generatedFile));
 
             using (var streamWriter = new StreamWriter(generatedFile))
             using (var resxReader = new ResXResourceReader(resourceFile)) {
@@ -36,8 +36,8 @@ namespace Galmeria.Common.ResxCodeGenerator {
                 foreach (DictionaryEntry entry in resxReader) {
                     // A null key or value stops generation with an exception. In that case the
                     // output file is left with only part of its content.
-                    Guard.ThrowIf.Variable.IsNull(entry.Value, nameof(entry.Value));
-                    Guard.ThrowIf.Variable.IsNull(entry.Key, nameof(entry.Key));
+                    ThrowIf.Variable.IsNull(entry.Value, nameof(entry.Value));
+                    ThrowIf.Variable.IsNull(entry.Key, nameof(entry.Key));
                     var arguments = StringFormatUtils.StringFormatUtils.GetArguments(entry.Value.ToString());
                     // Only entries without placeholders become properties. Entries with
                     // placeholders become methods that take one object per distinct name.
